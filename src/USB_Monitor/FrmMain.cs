@@ -61,6 +61,11 @@ namespace USB_Monitor
         {
             InitializeComponent();
 
+            // Mono records the window's thread only after Load when the handle is made by Show, so
+            // InvokeRequired is false there and Thread_Read would append the USB banner off the UI
+            // thread. Creating the handle here records it first.
+            CreateHandle();
+
             Log.Init();
 
             clsDevBase.ErrorCallback += this.ErrorCallback;

@@ -10,6 +10,16 @@ using System.Globalization;
 
 namespace USB_Monitor
 {
+    /// <summary>
+    /// Lets a worker thread set a control's text through Invoke.
+    /// </summary>
+    public delegate void TextChange_CallBack(Control mControl, string mData);
+
+    /// <summary>
+    /// Lets a worker thread set a control's background colour through Invoke.
+    /// </summary>
+    public delegate void ColorChange_CallBack(Control mControl, System.Drawing.Color mColor);
+
     public class gInfo
     {
         public static int FileTotalSzie { get; set; }

@@ -45,7 +45,7 @@ namespace USB_Monitor
                 // A new socket is bound for each message, so a second sender holding LocalPort at
                 // the same moment makes the bind fail.
                 UdpClient UdpClient_Sender = new UdpClient(LocalIP); //將UDP 以LocalIP綁定
-                IPEndPoint RemoteIpPort = new IPEndPoint(IPAddress.Broadcast, RemotePort); //建立遠端UDP端點
+                IPEndPoint RemoteIpPort = new IPEndPoint(IPAddress.Parse(Properties.Settings.Default.BroadcastIP), RemotePort); //建立遠端UDP端點
                 Byte[] bt_SendData = System.Text.Encoding.UTF8.GetBytes(SendData); //將字串轉成byte資料
 
                 UdpClient_Sender.Send(bt_SendData, bt_SendData.Length, RemoteIpPort);
