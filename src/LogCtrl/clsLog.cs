@@ -203,9 +203,10 @@ namespace LogCtrl
 
                 // Writes the bytes straight to the underlying stream. Text still buffered in the
                 // writer would land after them, and with AutoFlush on nothing is left buffered.
+                // The stream keeps the bytes in its own buffer, so it is flushed every time.
                 // Unlike Write, errors here propagate to the caller.
                 m_StreamWriter.BaseStream.Write(Data, 0, Data.Length);
-                if (!AutoFlush) m_StreamWriter.Flush();
+                m_StreamWriter.Flush();
             }
             catch (Exception ex)
             {

@@ -472,6 +472,12 @@ namespace USB_Monitor
             Process pa = new Process();
             // The folder is created first so that opening it through the shell does not fail.
             pa.StartInfo.FileName = sFolder;
+            // Mono's shell execute never falls back to xdg-open for a folder, so it is named here.
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                pa.StartInfo.FileName = "xdg-open";
+                pa.StartInfo.Arguments = "\"" + sFolder + "\"";
+            }
             pa.Start();
         }
 
