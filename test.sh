@@ -5,9 +5,9 @@ set -e
 cd "$(dirname "$0")"
 RUN=$PWD/.run
 
-if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null || ! command -v xdotool >/dev/null || ! command -v xdg-open >/dev/null; then
+if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null || ! command -v xdotool >/dev/null || ! command -v xdg-open >/dev/null || ! command -v xauth >/dev/null; then
     apt-get update
-    DEBIAN_FRONTEND=noninteractive apt-get install -y mono-devel libmono-system-windows-forms4.0-cil xvfb xdotool xdg-utils
+    DEBIAN_FRONTEND=noninteractive apt-get install -y mono-devel libmono-system-windows-forms4.0-cil xvfb xauth xdotool xdg-utils
 fi
 
 dotnet build src/USB_Monitor.Tests -nologo -v q
