@@ -102,10 +102,12 @@ def main():
                     conn, _ = key.fileobj.accept()
                     sel.register(conn, selectors.EVENT_READ, "net")
                 elif key.data == "search":
-                    data, (host, _) = key.fileobj.recvfrom(1024)
+                    data, _ = key.fileobj.recvfrom(1024)
                     show("search", data)
+                    # The requester may send from another address of this machine; the answer
+                    # stays on loopback, where this printer serves.
                     if data.strip() == SEARCH_REQUEST:
-                        key.fileobj.sendto(str(args.port).encode(), (host, REPLY_PORT))
+                        key.fileobj.sendto(str(args.port).encode(), ("127.0.0.1", REPLY_PORT))
                 elif key.data == "net":
                     data = key.fileobj.recv(65536)
                     if not data:
