@@ -109,6 +109,15 @@ namespace USB_Monitor.Tests
             Form.Invoke(action);
         }
 
+        /// <summary>
+        /// Types the text into the send box and clicks Send.
+        /// </summary>
+        public void Send(string strText)
+        {
+            Ui(() => Get<TextBox>("Txt_Send").Text = strText);
+            Click("Btn_Send");
+        }
+
         public string ReadBox
         {
             get { return Ui(() => Get<TextBox>("Txt_Read").Text); }
@@ -201,9 +210,17 @@ namespace USB_Monitor.Tests
             {
                 int n = mClient.GetStream().Read(buf, 0, buf.Length);
                 Assert.True(n > 0, "connection closed before " + strExpected);
-                sb.Append(Encoding.GetEncoding(28591).GetString(buf, 0, n));
+                sb.Append(Latin1(buf, n));
             }
             return sb.ToString();
+        }
+
+        /// <summary>
+        /// One char a byte, so that any bytes compare as text.
+        /// </summary>
+        public static string Latin1(byte[] Data, int nCount)
+        {
+            return Encoding.GetEncoding(28591).GetString(Data, 0, nCount);
         }
 
         public static void WaitUntil(Func<bool> cond, string strWhat, int nTimeout_ms = 10000)

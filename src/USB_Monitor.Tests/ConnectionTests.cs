@@ -22,12 +22,6 @@ namespace USB_Monitor.Tests
             m_App = App;
         }
 
-        private void Send(string strText)
-        {
-            m_App.Ui(() => m_App.Get<TextBox>("Txt_Send").Text = strText);
-            m_App.Click("Btn_Send");
-        }
-
         [Fact]
         public void Start_OpensFromResources_WithVersionAndBuildDate_BurnInHidden()
         {
@@ -43,7 +37,7 @@ namespace USB_Monitor.Tests
             TcpListener mListener = AppFixture.Listen();
             TcpClient mClient = m_App.ConnectNet(mListener);
 
-            Send("hello");
+            m_App.Send("hello");
             AppFixture.ReadUntil(mClient, "hello\r\n");
 
             m_App.Ui(() => m_App.Get<ComboBox>("Cbo_Cmd").SelectedIndex = 2);
@@ -119,7 +113,7 @@ namespace USB_Monitor.Tests
 
             m_App.Click("Rbtn_USB");
             int nMark = m_App.PrinterMark();
-            Send("usb-ping");
+            m_App.Send("usb-ping");
             m_App.WaitPrinter("usb", nMark, "usb-ping\r\n");
             AppFixture.WaitUntil(() => m_App.ReadBox.Contains("usb-ping\r\n"), "the device's answer");
         }
@@ -140,7 +134,7 @@ namespace USB_Monitor.Tests
             {
                 m_App.Click("Btn_FindPrinter");
                 int nMark = m_App.PrinterMark();
-                Send("still-open");
+                m_App.Send("still-open");
                 m_App.WaitPrinter("usb", nMark, "still-open\r\n");
             }
             finally
@@ -164,7 +158,7 @@ namespace USB_Monitor.Tests
             m_App.Click("Rbtn_COM");
             AppFixture.WaitUntil(() => m_App.ReadBox.Contains("[Connect COM] /dev/ttyACM0 : 9600"), "the COM banner");
             int nMark = m_App.PrinterMark();
-            Send("com-ping");
+            m_App.Send("com-ping");
             m_App.WaitPrinter("com", nMark, "com-ping\r\n");
         }
 

@@ -27,11 +27,6 @@ namespace USB_Monitor.Tests
             m_App = App;
         }
 
-        private static string Latin1(byte[] Data)
-        {
-            return Encoding.GetEncoding(28591).GetString(Data);
-        }
-
         private string LogDir
         {
             // As the program builds it: the test host's base directory has no closing slash.
@@ -56,7 +51,7 @@ namespace USB_Monitor.Tests
 
             m_App.Click("Btn_SendFile", true);
             m_App.ChooseFile(strPath);
-            Assert.Equal(Latin1(Data), AppFixture.ReadUntil(mClient, Latin1(Data)));
+            Assert.Equal(AppFixture.Latin1(Data, Data.Length), AppFixture.ReadUntil(mClient, AppFixture.Latin1(Data, Data.Length)));
         }
 
         [Fact]
@@ -122,8 +117,7 @@ namespace USB_Monitor.Tests
             Thread.Sleep(1100);
 
             m_App.Click("Btn_ChangeLogName");
-            m_App.Ui(() => m_App.Get<TextBox>("Txt_Send").Text = "after-change");
-            m_App.Click("Btn_Send");
+            m_App.Send("after-change");
             AppFixture.ReadUntil(mClient, "after-change");
             mClient.GetStream().Write(Encoding.ASCII.GetBytes("raw-after-change"), 0, 16);
 
