@@ -1,13 +1,19 @@
 #!/bin/bash
-# Starts USB Monitor here: builds it, starts the stand-in printer (network, serial and USB, see
-# stubs/) and runs the program under Mono with the kernel32 stand-in, on $DISPLAY or on an Xvfb
-# display :99 of its own. Ctrl+C or closing the window ends the run and the stand-in printer.
+# Starts USB Monitor here: installs Mono, Xvfb and xdg-utils from Debian when missing, builds it,
+# starts the stand-in printer (network, serial and USB, see stubs/) and runs the program under Mono
+# with the kernel32 stand-in, on $DISPLAY or on an Xvfb display :99 of its own. Ctrl+C or closing
+# the window ends the run and the stand-in printer.
 set -e
 cd "$(dirname "$0")"
 ROOT=$PWD
 RUN=$ROOT/.run
 APP=$ROOT/src/USB_Monitor/bin/Debug/net48
 mkdir -p "$RUN/registry"
+
+if ! command -v mono >/dev/null || ! command -v Xvfb >/dev/null || ! command -v xdg-open >/dev/null; then
+    apt-get update
+    DEBIAN_FRONTEND=noninteractive apt-get install -y mono-devel libmono-system-windows-forms4.0-cil xvfb xdg-utils
+fi
 
 dotnet build src/USB_Monitor/USB_Monitor.csproj -v q -nologo
 gcc -shared -fPIC -o "$RUN/libkernel32.so" stubs/kernel32.c -ldl

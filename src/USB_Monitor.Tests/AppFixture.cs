@@ -21,7 +21,8 @@ namespace USB_Monitor.Tests
     /// <summary>
     /// Starts the stand-in printer (serial and USB) and then the program through its own entry
     /// point on a UI thread, once for all tests. The window is never closed here, because closing
-    /// ends the process (ClosingTests runs that in a child process).
+    /// ends the process (JobTests.Closing_SendsDump0ToOpenPrinter_AndExitsWithZero runs that in a
+    /// child process).
     /// </summary>
     public class AppFixture : IDisposable
     {
