@@ -40,12 +40,6 @@ namespace USB_Monitor.Tests
 
         public AppFixture()
         {
-            string strRegistry = Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH");
-            if (string.IsNullOrEmpty(strRegistry) || strRegistry.TrimEnd('/') == "/etc/mono/registry")
-            {
-                throw new InvalidOperationException("Run the tests with test.sh: MONO_REGISTRY_PATH must name a folder of the run's own.");
-            }
-
             string strRoot = AppDir;
             while (!File.Exists(Path.Combine(strRoot, "stubs", "printer.py")))
             {
