@@ -363,7 +363,6 @@ namespace USB_Monitor
                 {
                     if (SendByteList == null || SendByteList.Count == 0)
                     {
-                        Application.DoEvents();
                         // The queue is polled every 100 ms, so a queued item may wait up to that
                         // long before being written.
                         Thread.Sleep(100);
