@@ -1,7 +1,8 @@
 /*
  * Stand-in for the kernel32 functions that DeviceCtrl.WinAPI declares, for running under Mono on
  * Linux. Mono maps kernel32.dll to the process's own symbols, so this library, loaded with
- * LD_PRELOAD, serves them: a handle is a file descriptor, errno is the last error.
+ * LD_PRELOAD, serves them: a file handle is a file descriptor, a thread handle (OpenThread) is
+ * THREAD_HANDLE plus a slot that holds the thread's id, errno is the last error.
  * It also lets Mono's SerialPort open a pty: the modem-line ioctls that a pty refuses with ENOTTY
  * are answered here with all lines up.
  * Build: gcc -shared -fPIC -o libkernel32.so kernel32.c -ldl
@@ -21,6 +22,7 @@
 #define GENERIC_WRITE 0x40000000u
 #define OPEN_EXISTING 3u
 #define MAX_HANDLE 4096
+#define THREAD_HANDLE 0x40000000
 
 typedef struct
 {
@@ -33,6 +35,9 @@ typedef struct
 
 /* Set by CancelSynchronousIo: a ReadFile waiting on the handle returns. */
 static volatile int g_Cancel[MAX_HANDLE];
+/* The thread waiting in ReadFile on each handle, and the thread of each thread handle's slot. */
+static volatile pid_t g_Reader[MAX_HANDLE];
+static volatile pid_t g_Thread[MAX_HANDLE];
 
 static int valid(intptr_t h)
 {
@@ -87,24 +92,34 @@ static int finish(OVERLAPPED *lpOverlapped, uint32_t *lpCount, ssize_t n)
     return n >= 0;
 }
 
-/* Waits until data arrives or CancelSynchronousIo is called for the handle. */
+/* Waits until data arrives or CancelSynchronousIo is called for the waiting thread. */
 int ReadFile(intptr_t hFile, void *lpBuffer, uint32_t nNumberOfBytesToRead, uint32_t *lpNumberOfBytesRead, OVERLAPPED *lpOverlapped)
 {
     if (!valid(hFile))
         return finish(lpOverlapped, lpNumberOfBytesRead, -1);
 
     struct pollfd pfd = { (int)hFile, POLLIN, 0 };
+    g_Cancel[hFile] = 0;
+    g_Reader[hFile] = gettid();
+    ssize_t n = -1;
     while (!g_Cancel[hFile])
     {
         int r = poll(&pfd, 1, 100);
         if (r < 0 && errno != EINTR)
-            return finish(lpOverlapped, lpNumberOfBytesRead, -1);
+            break;
         if (r > 0)
-            return finish(lpOverlapped, lpNumberOfBytesRead, read((int)hFile, lpBuffer, nNumberOfBytesToRead));
+        {
+            n = read((int)hFile, lpBuffer, nNumberOfBytesToRead);
+            break;
+        }
     }
-    g_Cancel[hFile] = 0;
-    errno = ECANCELED;
-    return finish(lpOverlapped, lpNumberOfBytesRead, -1);
+    g_Reader[hFile] = 0;
+    if (g_Cancel[hFile])
+    {
+        g_Cancel[hFile] = 0;
+        errno = ECANCELED;
+    }
+    return finish(lpOverlapped, lpNumberOfBytesRead, n);
 }
 
 int WriteFile(intptr_t hFile, const void *lpBuffer, uint32_t nNumberOfBytesToWrite, uint32_t *lpNumberOfBytesWritten, OVERLAPPED *lpOverlapped)
@@ -139,16 +154,50 @@ int CancelIo(intptr_t hFile)
     return valid(hFile);
 }
 
+uint32_t GetCurrentThreadId(void)
+{
+    return (uint32_t)gettid();
+}
+
+intptr_t OpenThread(uint32_t dwDesiredAccess, int bInheritHandle, uint32_t dwThreadId)
+{
+    for (int i = 1; i < MAX_HANDLE; i++)
+    {
+        if (__sync_bool_compare_and_swap(&g_Thread[i], 0, (pid_t)dwThreadId))
+            return THREAD_HANDLE + i;
+    }
+    errno = EMFILE;
+    return 0;
+}
+
+/* Releases the ReadFile that the handle's thread waits in; with none pending, nothing is done. */
 int CancelSynchronousIo(intptr_t hThread)
 {
-    if (!valid(hThread))
+    intptr_t i = hThread - THREAD_HANDLE;
+    if (i <= 0 || i >= MAX_HANDLE || !g_Thread[i])
+    {
+        errno = EBADF;
         return 0;
-    g_Cancel[hThread] = 1;
-    return 1;
+    }
+    for (int fd = 1; fd < MAX_HANDLE; fd++)
+    {
+        if (g_Reader[fd] == g_Thread[i])
+        {
+            g_Cancel[fd] = 1;
+            return 1;
+        }
+    }
+    errno = ENOENT;
+    return 0;
 }
 
 int CloseHandle(intptr_t hObject)
 {
+    if (hObject > THREAD_HANDLE && hObject < THREAD_HANDLE + MAX_HANDLE)
+    {
+        g_Thread[hObject - THREAD_HANDLE] = 0;
+        return 1;
+    }
     if (!valid(hObject))
         return 0;
     g_Cancel[hObject] = 0;

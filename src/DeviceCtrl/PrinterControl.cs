@@ -66,7 +66,7 @@ namespace DeviceCtrl
                                     // The device class subkey whose DeviceInstance matches the ID
                                     // is the interface for this printer; only the first match is
                                     // used.
-                                    if (hklmItem.GetValue("DeviceInstance").ToString() == str)
+                                    if (Convert.ToString(hklmItem.GetValue("DeviceInstance")) == str)
                                     {
                                         // In the subkey name the instance ID appears with '#' in
                                         // place of '\'. The part before it is turned back to '\'
@@ -82,10 +82,10 @@ namespace DeviceCtrl
                                             string strInsPath = strSubKeyDeviceClasses + @"\" + strSubKey + @"\#\Device Parameters";
                                             using (RegistryKey hklmDevParam = Registry.LocalMachine.OpenSubKey(strInsPath))
                                             {
-                                                string Names = hklmDevParam.GetValue("Port Description").ToString().Trim();   //廠商Label「Printer Supports」
+                                                string Names = Convert.ToString(hklmDevParam?.GetValue("Port Description")).Trim();   //廠商Label「Printer Supports」
                                                 // The port number is zero-padded to three digits, so
                                                 // port 2 becomes "USB002".
-                                                string Port = "USB" + hklmDevParam.GetValue("Port Number").ToString().PadLeft(3, '0'); //"USB002"
+                                                string Port = "USB" + Convert.ToString(hklmDevParam?.GetValue("Port Number")).PadLeft(3, '0'); //"USB002"
 
                                                 //USB Device Path #Disp
                                                 string[] strSubKeySpiltArr = strSubKey.Split('#');

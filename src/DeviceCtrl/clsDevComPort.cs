@@ -277,8 +277,11 @@ namespace DeviceCtrl
         /// <returns></returns>
         public Byte[] ReadByte()
         {
-            // This has no bOpen check and blocks according to the SerialPort read timeout; at most
-            // 1024 bytes come back per call, copied out of the shared buffer.
+            // This has no bOpen check. Only bytes already received are read, so an idle device
+            // gives an empty array, which ReadByte_Continue counts as an empty read; at most 1024
+            // bytes come back per call, copied out of the shared buffer.
+            if (m_SerialPort.BytesToRead == 0)
+                return new Byte[0];
             int nSize = m_SerialPort.Read(m_ReadBuf, 0, m_nReadBufSize);
             Byte[] byteTout = new Byte[nSize];
             Array.Copy(m_ReadBuf, 0, byteTout, 0, nSize);

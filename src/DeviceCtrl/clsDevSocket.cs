@@ -119,6 +119,8 @@ namespace DeviceCtrl
 
                     // This runs only if a non-blocking Connect completes at once. In that case no
                     // banner is sent, and the method falls through to the final return true.
+                    mSocket.Blocking = true;
+                    bOpen = true;
                     if (bUseReadCallBack)
                     {
                         Receive(mSocket);
@@ -135,8 +137,8 @@ namespace DeviceCtrl
                     }
                     else
                     {
-                        //Wait for timeout
-                        if (mSocket.Poll(Timeout_Connect * 1000, SelectMode.SelectWrite) == false)
+                        //Wait for timeout (Poll takes microseconds)
+                        if (mSocket.Poll(Timeout_Connect * 1000000, SelectMode.SelectWrite) == false)
                         {
                             mSocket.Close();
                             ErrMsg = "Timeout Reach";
@@ -386,7 +388,9 @@ namespace DeviceCtrl
             Byte[] bytAllBuffer = new Byte[0];
             while (true)
             {
-                Byte[] bytData = ReadByte();
+                // Only data already received is read, so a device that stops sending gives
+                // empty reads.
+                Byte[] bytData = (mSocket.Available > 0) ? ReadByte() : null;
                 // ReadByte returns null both on error and on close, so both count as an empty read
                 // here.
                 if (bytData != null && bytData.Length != 0)
@@ -480,6 +484,10 @@ namespace DeviceCtrl
                         DataReceiveCallback(byteTmp);
                     }
                 }
+
+                // Zero bytes: the peer closed the connection, so the chain ends here.
+                if (bytesRead == 0)
+                    return;
 
                 // Get the rest of the data.
                 client.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0,

@@ -29,6 +29,13 @@ namespace DeviceCtrl
         private nint m_hFile_Write = IntPtr.Zero;
 
         /// <summary>
+        /// The reader thread, and its own handle, which CancelSynchronousIo takes to release the
+        /// ReadFile that it waits in.
+        /// </summary>
+        private Thread m_ReadThread;
+        private nint m_hThread_Read = IntPtr.Zero;
+
+        /// <summary>
         /// One spare byte beyond the 0x7FFF that ReadFile is allowed to fill.
         /// </summary>
         private byte[] m_ReadBuf = new byte[m_nReadBufSize + 1];// One More
@@ -123,9 +130,9 @@ namespace DeviceCtrl
                 // soon as bOpen is false.
                 bOpen = true;
 
-                // A new reader thread starts on every successful Open; the previous one stops only
-                // when it sees bOpen false after Close.
-                new Thread(new ThreadStart(USB_DataReceived)).Start();
+                // A new reader thread starts on every successful Open; the previous one has ended
+                // in the Close above.
+                (m_ReadThread = new Thread(new ThreadStart(USB_DataReceived))).Start();
 
                 return bOpen;
             }
@@ -147,6 +154,8 @@ namespace DeviceCtrl
         [HandleProcessCorruptedStateExceptions]
         public void Close()
         {
+            // Cleared first, so the reader thread leaves its loop once its ReadFile is released.
+            bOpen = false;
             try
             {
                 // Zero and INVALID_HANDLE_VALUE both mean no handle, so Close can run repeatedly
@@ -167,17 +176,21 @@ namespace DeviceCtrl
                 if (m_hFile_Read != IntPtr.Zero && (IntPtr)m_hFile_Read != ((IntPtr)WinAPI.INVALID_HANDLE_VALUE))
                 {
                     // CancelSynchronousIo is needed to release a ReadFile call that is blocked in
-                    // another thread, such as the reader thread.
+                    // another thread, such as the reader thread. It takes that thread's handle and
+                    // is repeated until the reader has ended, because a cancel that comes before
+                    // its ReadFile starts releases nothing.
                     WinAPI.CancelIo(m_hFile_Read);
                     //https://forums.codeguru.com/showthread.php?444049-closehandle-is-not-closing
-                    WinAPI.CancelSynchronousIo(m_hFile_Read);
-
-                    // The read handle is passed to CloseHandle only in overlapped mode; otherwise
-                    // the field is just cleared.
-                    if (m_bOverlapped)
+                    while (m_ReadThread != null && !m_ReadThread.Join(0))
                     {
-                        WinAPI.CloseHandle(m_hFile_Read);
+                        WinAPI.CancelSynchronousIo(m_hThread_Read);
+                        m_ReadThread.Join(100);
                     }
+                    WinAPI.CloseHandle(m_hThread_Read);
+                    m_hThread_Read = IntPtr.Zero;
+
+                    // With the reader gone, the read handle is closed in either mode.
+                    WinAPI.CloseHandle(m_hFile_Read);
                     m_hFile_Read = IntPtr.Zero;
                 }
             }
@@ -185,7 +198,6 @@ namespace DeviceCtrl
             {
                 LogError(e.ToString());
             }
-            bOpen = false;
         }
 
         #endregion
@@ -368,6 +380,7 @@ namespace DeviceCtrl
         [HandleProcessCorruptedStateExceptions]
         void USB_DataReceived()
         {
+            m_hThread_Read = WinAPI.OpenThread(WinAPI.THREAD_TERMINATE, false, WinAPI.GetCurrentThreadId());
             // The thread ends only through bOpen, which Close clears.
             while (bOpen)
             {
@@ -597,8 +610,8 @@ namespace DeviceCtrl
             if (!bOpen)
                 return "";
 
-            // A null from ReadByte_Continue makes GetString throw, which is not caught here.
-            return Encoding.Default.GetString(ReadByte_Continue(nMaxTimes, nDelayTime_ms, KeyWord));
+            // A null from ReadByte_Continue, after an error, gives an empty string.
+            return Encoding.Default.GetString(ReadByte_Continue(nMaxTimes, nDelayTime_ms, KeyWord) ?? new Byte[0]);
         }
         #endregion
     }

@@ -67,9 +67,9 @@ namespace LogCtrl
         /// </summary>
         public void Dispose()
         {
-            m_Log_Raw.Close();
-            m_Log_Debug.Close();
-            m_Log_Error.Close();
+            lock (m_Lock_Raw) m_Log_Raw.Close();
+            lock (m_Lock_Debug) m_Log_Debug.Close();
+            lock (m_Lock_Error) m_Log_Error.Close();
         }
 
         /// <summary>

@@ -55,8 +55,7 @@ namespace USB_Monitor.Tests
             WaitUntil(() => PrinterMark() > 0, "the stand-in printer");
 
             // The network scan must ask this machine only.
-            Type tSettings = typeof(FrmMain).Assembly.GetType("USB_Monitor.Properties.Settings");
-            tSettings.GetProperty("BroadcastIP").SetValue(tSettings.GetProperty("Default").GetValue(null), "127.0.0.1");
+            SetBroadcastIP("127.0.0.1");
 
             Thread UiThread = new Thread(() => typeof(FrmMain).Assembly.EntryPoint.Invoke(null, null));
             UiThread.IsBackground = true;
@@ -80,6 +79,12 @@ namespace USB_Monitor.Tests
             // SIGTERM lets the stand-in remove its links and registry entries.
             Process.Start("kill", "-TERM " + m_Printer.Id).WaitForExit();
             m_Printer.WaitForExit(5000);
+        }
+
+        public void SetBroadcastIP(string strIP)
+        {
+            Type tSettings = typeof(FrmMain).Assembly.GetType("USB_Monitor.Properties.Settings");
+            tSettings.GetProperty("BroadcastIP").SetValue(tSettings.GetProperty("Default").GetValue(null), strIP);
         }
 
         #region UI

@@ -1,9 +1,15 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
+using DeviceCtrl;
 using Microsoft.Win32;
 using Xunit;
 
@@ -45,6 +51,39 @@ namespace USB_Monitor.Tests
 
             mClient.GetStream().Write(Encoding.ASCII.GetBytes("net-reply"), 0, 9);
             AppFixture.WaitUntil(() => m_App.ReadBox.Contains("net-reply"), "the reply in the read box");
+        }
+
+        [Fact]
+        public void Network_PrinterAcceptsAfterASecond_StillConnects()
+        {
+            // With a backlog of 0 and one connection waiting, the kernel drops the program's first
+            // SYN and takes the one resent a second later, once the waiting one has been accepted.
+            TcpListener mListener = new TcpListener(IPAddress.Loopback, 0);
+            mListener.Start(0);
+            TcpClient mWaiting = new TcpClient();
+            mWaiting.Connect((IPEndPoint)mListener.LocalEndpoint);
+            Task.Delay(800).ContinueWith(t => mListener.AcceptTcpClient());
+
+            TcpClient mClient = m_App.ConnectNet(mListener);
+            m_App.Send("late-accept");
+            AppFixture.ReadUntil(mClient, "late-accept\r\n");
+        }
+
+        [Fact]
+        public void Network_PrinterClosesConnection_ReadingStops()
+        {
+            TcpClient mClient = m_App.ConnectNet(AppFixture.Listen());
+            Func<double> Cpu = () => Process.GetCurrentProcess().TotalProcessorTime.TotalSeconds;
+            double dStart = Cpu();
+            Thread.Sleep(1000);
+            double dOpen = Cpu() - dStart;
+
+            mClient.Close();
+            Thread.Sleep(200);
+            dStart = Cpu();
+            Thread.Sleep(1000);
+            double dClosed = Cpu() - dStart;
+            Assert.True(dClosed < dOpen + 0.4, "CPU seconds in one second: " + dOpen + " open, " + dClosed + " after the printer closed");
         }
 
         private FrmScan WaitScanDialog(Func<FrmScan, bool> cond, string strWhat)
@@ -106,6 +145,31 @@ namespace USB_Monitor.Tests
         }
 
         [Fact]
+        public void Scan_BadBroadcastAddress_ShowsError()
+        {
+            m_App.SetBroadcastIP("127.0.0.1234");
+            try
+            {
+                m_App.Click("Btn_Net_Scan", true);
+                Form mBox = null;
+                AppFixture.WaitUntil(() => (mBox = m_App.Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm"))) != null, "the error");
+                Assert.Equal("Error", m_App.Ui(() => mBox.Text));
+            }
+            finally
+            {
+                m_App.SetBroadcastIP("127.0.0.1");
+                AppFixture.WaitUntil(() => m_App.Ui(() =>
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != m_App.Form).Reverse().ToList())
+                    {
+                        f.Close();
+                    }
+                    return Application.OpenForms.Count == 1;
+                }), "the dialogs to close");
+            }
+        }
+
+        [Fact]
         public void Usb_FoundAtLoad_SendReachesDevice_AnswerShows()
         {
             Assert.StartsWith("Stand-in Printer@USB001#standin01", m_App.LoadUsbPrinter);
@@ -145,6 +209,123 @@ namespace USB_Monitor.Tests
                     mKey.SetValue("0", oId);
                     mKey.Flush();
                 }
+            }
+        }
+
+        [DllImport("libc")]
+        private static extern int readlink(string strPath, byte[] Buf, int nSize);
+
+        private static string LinkTarget(string strPath)
+        {
+            byte[] Buf = new byte[256];
+            int n = readlink(strPath, Buf, Buf.Length);
+            return n < 0 ? "" : Encoding.UTF8.GetString(Buf, 0, n);
+        }
+
+        /// <summary>
+        /// This process's descriptors on the stand-in USB printer's pty.
+        /// </summary>
+        private int UsbHandles()
+        {
+            string strPty = LinkTarget(Path.Combine(m_App.AppDir, m_App.Ui(() => new clsDevBase().GetUsbDevice()[0])));
+            return Directory.GetFiles("/proc/self/fd").Count(f => LinkTarget(f) == strPty);
+        }
+
+        /// <summary>
+        /// Threads of this process waiting in the kernel32 stand-in's ReadFile, which polls one
+        /// descriptor for 100 ms at a time (x86_64 poll, syscall 7).
+        /// </summary>
+        private static int UsbReaders()
+        {
+            int nMax = 0;
+            for (int i = 0; i < 5; i++, Thread.Sleep(20))
+            {
+                nMax = Math.Max(nMax, Directory.GetDirectories("/proc/self/task").Count(t =>
+                {
+                    string[] Fields = File.Exists(t + "/syscall") ? File.ReadAllText(t + "/syscall").Split(' ') : new string[0];
+                    return Fields.Length > 3 && Fields[0] == "7" && Fields[2] == "0x1" && Fields[3] == "0x64";
+                }));
+            }
+            return nMax;
+        }
+
+        /// <summary>
+        /// One of the program's device classes, which are internal, made and called by reflection.
+        /// </summary>
+        private static clsDevBase Device(string strClass, params object[] Args)
+        {
+            return (clsDevBase)Activator.CreateInstance(typeof(FrmMain).Assembly.GetType("DeviceCtrl." + strClass), Args);
+        }
+
+        private static object Call(clsDevBase mDev, string strMethod, params object[] Args)
+        {
+            return mDev.GetType().GetMethods().First(m => m.Name == strMethod && m.GetParameters().Length == Args.Length).Invoke(mDev, Args);
+        }
+
+        [Fact]
+        public void Usb_FindPrinterAgain_ReleasesEarlierHandles()
+        {
+            m_App.Click("Rbtn_USB");
+            int nHandles = UsbHandles();
+            m_App.Click("Btn_FindPrinter");
+            m_App.Click("Btn_FindPrinter");
+            Assert.Equal(nHandles, UsbHandles());
+
+            int nMark = m_App.PrinterMark();
+            m_App.Send("after-find");
+            m_App.WaitPrinter("usb", nMark, "after-find\r\n");
+            AppFixture.WaitUntil(() => m_App.ReadBox.Contains("after-find\r\n"), "the device's answer");
+        }
+
+        [Fact]
+        public void Usb_OpenAgain_LeavesOneReader_CloseEndsIt()
+        {
+            clsDevBase mUsb = Device("clsDevUSB", true);
+            mUsb.bUseReadCallBack = true;
+            string strPath = mUsb.GetUsbDevice()[0];
+            int nReaders = UsbReaders();
+            Assert.True((bool)Call(mUsb, "Open", strPath, null));
+            Assert.True((bool)Call(mUsb, "Open", strPath, null));
+            Assert.Equal(nReaders + 1, UsbReaders());
+            Call(mUsb, "Close");
+            Assert.Equal(nReaders, UsbReaders());
+        }
+
+        [Fact]
+        public void ReadContinue_ComAndNetwork_ReturnWhatCameOnceThePrinterStops()
+        {
+            Func<clsDevBase, Task<byte[]>> ReadContinue = mDev => Task.Run(() => (byte[])Call(mDev, "ReadByte_Continue", 3, 100, ""));
+
+            clsDevBase mCom = Device("clsDevComPort");
+            mCom.ComInfo.ComName = "/dev/ttyACM0";
+            Assert.True((bool)Call(mCom, "Open", new object[] { null }));
+            try
+            {
+                int nMark = m_App.PrinterMark();
+                Call(mCom, "WriteByte", Encoding.ASCII.GetBytes("com-continue"));
+                m_App.WaitPrinter("com", nMark, "com-continue");
+                Task<byte[]> Com = ReadContinue(mCom);
+                Assert.True(Com.Wait(5000), "COM read still waiting");
+                Assert.EndsWith("com-continue", AppFixture.Latin1(Com.Result, Com.Result.Length));
+            }
+            finally
+            {
+                Call(mCom, "Close");
+            }
+
+            TcpListener mListener = AppFixture.Listen();
+            clsDevBase mNet = Device("clsDevSocket", "127.0.0.1", ((IPEndPoint)mListener.LocalEndpoint).Port);
+            Assert.True((bool)Call(mNet, "Open", new object[] { null }));
+            try
+            {
+                mListener.AcceptTcpClient().GetStream().Write(Encoding.ASCII.GetBytes("net-continue"), 0, 12);
+                Task<byte[]> Net = ReadContinue(mNet);
+                Assert.True(Net.Wait(5000), "network read still waiting");
+                Assert.Equal("net-continue", AppFixture.Latin1(Net.Result, Net.Result.Length));
+            }
+            finally
+            {
+                Call(mNet, "Close");
             }
         }
 

@@ -115,7 +115,10 @@ namespace USB_Monitor
             // Queued first, then 300 ms of message pumping gives Thread_Send time to write it
             // before the device is closed.
             string SendStr1 = "~S,DUMP0\r\n";
-            SendByteList.Add(Encoding.ASCII.GetBytes(SendStr1));
+            lock (SendLock)
+            {
+                SendByteList.Add(Encoding.ASCII.GetBytes(SendStr1));
+            }
 
 
             for (int i = 0; i < 30; i++)
@@ -307,9 +310,12 @@ namespace USB_Monitor
         {
             try
             {
-                // Any exception is swallowed, including the one from a null mPrinter.
-                mPrinter.Close();
+                // Any exception is swallowed, including the one from a null mPrinter. The device
+                // is taken off mPrinter before Close, so a slow Close cannot clear a device that
+                // is opened meanwhile.
+                IDev mDev = mPrinter;
                 mPrinter = null;
+                mDev.Close();
             }
             catch (Exception)
             {
@@ -352,7 +358,10 @@ namespace USB_Monitor
             gInfo.FileTotalSzie = MyByte.Length;
 
             Log.Debug("==> " + frm.FileName);
-            SendByteList.Add(MyByte);
+            lock (SendLock)
+            {
+                SendByteList.Add(MyByte);
+            }
         }
 
         private void Thread_Send()
@@ -846,7 +855,10 @@ namespace USB_Monitor
                     gInfo.FileTotalSzie = MyByte.Length;
 
                     Log.Debug("==> " + frm.FileName);
-                    SendByteList.Add(MyByte);
+                    lock (SendLock)
+                    {
+                        SendByteList.Add(MyByte);
+                    }
                     iTestCount += 1;
                     Lbl_BurnIn_Msg.Text = Btn_BurnIn_Start.Text + " = " + dtStart.ToString("HH:mm:ss") + "\r\nTest Count = " + iTestCount;
 

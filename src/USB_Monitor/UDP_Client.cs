@@ -29,6 +29,7 @@ namespace USB_Monitor
 
         public void Send(string SendData, string NetworkCard_IP = "")
         {
+            UdpClient UdpClient_Sender = null;
             try
             {
                 IPEndPoint LocalIP;
@@ -44,16 +45,17 @@ namespace USB_Monitor
 
                 // A new socket is bound for each message, so a second sender holding LocalPort at
                 // the same moment makes the bind fail.
-                UdpClient UdpClient_Sender = new UdpClient(LocalIP); //將UDP 以LocalIP綁定
+                UdpClient_Sender = new UdpClient(LocalIP); //將UDP 以LocalIP綁定
                 IPEndPoint RemoteIpPort = new IPEndPoint(IPAddress.Parse(Properties.Settings.Default.BroadcastIP), RemotePort); //建立遠端UDP端點
                 Byte[] bt_SendData = System.Text.Encoding.UTF8.GetBytes(SendData); //將字串轉成byte資料
 
                 UdpClient_Sender.Send(bt_SendData, bt_SendData.Length, RemoteIpPort);
-                UdpClient_Sender.Close();
 
             }
-            catch (Exception)
+            finally
             {
+                if (UdpClient_Sender != null)
+                    UdpClient_Sender.Close();
             }
         }
   
