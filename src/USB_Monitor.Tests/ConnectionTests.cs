@@ -233,7 +233,9 @@ namespace USB_Monitor.Tests
 
         /// <summary>
         /// Threads of this process waiting in the kernel32 stand-in's ReadFile, which polls one
-        /// descriptor for 100 ms at a time (x86_64 poll, syscall 7).
+        /// descriptor for 100 ms at a time: on x86_64 poll (syscall 7) with 0x64 ms; on aarch64,
+        /// which has no poll, glibc enters ppoll (syscall 73) with a pointer to its timeout and no
+        /// signal mask.
         /// </summary>
         private static int UsbReaders()
         {
@@ -243,7 +245,8 @@ namespace USB_Monitor.Tests
                 nMax = Math.Max(nMax, Directory.GetDirectories("/proc/self/task").Count(t =>
                 {
                     string[] Fields = File.Exists(t + "/syscall") ? File.ReadAllText(t + "/syscall").Split(' ') : new string[0];
-                    return Fields.Length > 3 && Fields[0] == "7" && Fields[2] == "0x1" && Fields[3] == "0x64";
+                    return Fields.Length > 4 && Fields[2] == "0x1"
+                        && (Fields[0] == "7" && Fields[3] == "0x64" || Fields[0] == "73" && Fields[3] != "0x0" && Fields[4] == "0x0");
                 }));
             }
             return nMax;
