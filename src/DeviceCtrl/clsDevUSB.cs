@@ -25,15 +25,15 @@ namespace DeviceCtrl
 
         private const uint m_nReadBufSize = 0x7FFF;
 
-        private nint m_hFile_Read = IntPtr.Zero;
-        private nint m_hFile_Write = IntPtr.Zero;
+        private IntPtr m_hFile_Read = IntPtr.Zero;
+        private IntPtr m_hFile_Write = IntPtr.Zero;
 
         /// <summary>
         /// The reader thread, and its own handle, which CancelSynchronousIo takes to release the
         /// ReadFile that it waits in.
         /// </summary>
         private Thread m_ReadThread;
-        private nint m_hThread_Read = IntPtr.Zero;
+        private IntPtr m_hThread_Read = IntPtr.Zero;
 
         /// <summary>
         /// One spare byte beyond the 0x7FFF that ReadFile is allowed to fill.
@@ -106,12 +106,12 @@ namespace DeviceCtrl
                                                       IntPtr.Zero, WinAPI.OPEN_EXISTING, m_bOverlapped ? WinAPI.FILE_FLAG_OVERLAPPED : 0, IntPtr.Zero);
                 // Both handles are checked only after both CreateFile calls, so when the read
                 // handle fails, the write handle stays open until the next Close.
-                if ((nint)m_hFile_Read == ((IntPtr)WinAPI.INVALID_HANDLE_VALUE))
+                if (m_hFile_Read == (IntPtr)WinAPI.INVALID_HANDLE_VALUE)
                 {
                     ErrMsg = "READ INVALID_HANDLE_VALUE (" + WinAPI.INVALID_HANDLE_VALUE.ToString() + ")";
                     return false;
                 }
-                if ((nint)m_hFile_Write == ((IntPtr)WinAPI.INVALID_HANDLE_VALUE))
+                if (m_hFile_Write == (IntPtr)WinAPI.INVALID_HANDLE_VALUE)
                 {
                     ErrMsg = "WRITE INVALID_HANDLE_VALUE (" + WinAPI.INVALID_HANDLE_VALUE.ToString() + ")";
                     return false;
@@ -160,7 +160,7 @@ namespace DeviceCtrl
             {
                 // Zero and INVALID_HANDLE_VALUE both mean no handle, so Close can run repeatedly
                 // or after a failed Open.
-                if (m_hFile_Write != IntPtr.Zero && (IntPtr)m_hFile_Write != ((IntPtr)WinAPI.INVALID_HANDLE_VALUE))
+                if (m_hFile_Write != IntPtr.Zero && m_hFile_Write != (IntPtr)WinAPI.INVALID_HANDLE_VALUE)
                 {
                     WinAPI.CancelIo(m_hFile_Write);
                     WinAPI.CloseHandle(m_hFile_Write);
@@ -173,7 +173,7 @@ namespace DeviceCtrl
             }
             try
             {
-                if (m_hFile_Read != IntPtr.Zero && (IntPtr)m_hFile_Read != ((IntPtr)WinAPI.INVALID_HANDLE_VALUE))
+                if (m_hFile_Read != IntPtr.Zero && m_hFile_Read != (IntPtr)WinAPI.INVALID_HANDLE_VALUE)
                 {
                     // CancelSynchronousIo is needed to release a ReadFile call that is blocked in
                     // another thread, such as the reader thread. It takes that thread's handle and
