@@ -131,7 +131,7 @@ namespace DeviceCtrl
                     //移除接收Callback
                     if (bUseReadCallBack)
                     {
-                        m_SerialPort.DataReceived -= (SerialDataReceivedEventHandler)SerialPort_DataReceived;
+                        m_SerialPort.DataReceived -= new SerialDataReceivedEventHandler(SerialPort_DataReceived);
                     }
                     m_SerialPort = null;
                 }

@@ -202,7 +202,7 @@ namespace USB_Monitor
                     mPrinter.DataReceiveCallback += new Action<byte[]>(DataReceiveCallback);
                     if (mPrinter.Open(UsbArray[i], out sErr))
                     {
-                        Txt_USBPrinter.Text = PrinterControl.UsbStrHash_To_Disp[UsbArray[i].ToString()].ToString();
+                        Txt_USBPrinter.Text = PrinterControl.UsbStrHash_To_Disp[UsbArray[i]].ToString();
                         Txt_USBPrinter.SelectionStart = 0;
 
                         return;
@@ -218,7 +218,7 @@ namespace USB_Monitor
                 mPrinter.DataReceiveCallback += new Action<byte[]>(DataReceiveCallback);
                 if (mPrinter.Open(UsbArray[i], out sErr))
                 {
-                    Txt_USBPrinter.Text = PrinterControl.UsbStrHash_To_Disp[UsbArray[i].ToString()].ToString();
+                    Txt_USBPrinter.Text = PrinterControl.UsbStrHash_To_Disp[UsbArray[i]].ToString();
                     Txt_USBPrinter.SelectionStart = 0;
                     return;
                 }
