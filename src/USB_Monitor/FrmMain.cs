@@ -114,10 +114,9 @@ namespace USB_Monitor
         {
             // Queued first, then 300 ms of message pumping gives Thread_Send time to write it
             // before the device is closed.
-            string SendStr1 = "~S,DUMP0\r\n";
             lock (SendLock)
             {
-                SendByteList.Add(Encoding.ASCII.GetBytes(SendStr1));
+                SendByteList.Add(Encoding.ASCII.GetBytes("~S,DUMP0\r\n"));
             }
 
 
@@ -129,8 +128,7 @@ namespace USB_Monitor
 
             // Close runs on a worker thread so that a blocking Close cannot freeze the closing
             // form. The loop below waits about 300 ms for it.
-            Thread MyThread = new Thread(PrinterClose);
-            MyThread.Start();
+            new Thread(PrinterClose).Start();
 
             for (int i = 0; i < 30; i++)
             {
@@ -718,8 +716,7 @@ namespace USB_Monitor
             // new choice.
             RefreshUI();
 
-            Thread MyThread = new Thread(PrinterClose);
-            MyThread.Start();
+            new Thread(PrinterClose).Start();
 
             for (int i = 0; i < 30; i++)
             {
@@ -831,13 +828,13 @@ namespace USB_Monitor
                 Btn_BurnIn_Stop.Enabled = true;
                 Num_BurnIn_Time.Enabled = false;
 
-                ManualResetEvent wait1 = new ManualResetEvent(false);
+                ManualResetEvent mreWait = new ManualResetEvent(false);
                 // Each pass below waits about 210 ms, because the 10 ms sleep comes on top of the
                 // 200 ms wait. So 5 s gives 25 passes, about 5.25 s, between copies.
                 int iSleepTime = (int)Num_BurnIn_Time.Value * 1000;
 
-                int iSleepTime1 = 200;
-                int iLoopCount = iSleepTime / iSleepTime1;
+                int iWaitTime = 200;
+                int iLoopCount = iSleepTime / iWaitTime;
 
                 decimal iTestCount = 0;
                 DateTime dtStart = DateTime.Now;
@@ -867,9 +864,9 @@ namespace USB_Monitor
                         Application.DoEvents();
                         Thread.Sleep(10);
 
-                        // wait1 is local and never set, so this wait always runs its full 200 ms
+                        // mreWait is local and never set, so this wait always runs its full 200 ms
                         // timeout.
-                        wait1.WaitOne(iSleepTime1, false);
+                        mreWait.WaitOne(iWaitTime, false);
                     }
                 }
 
