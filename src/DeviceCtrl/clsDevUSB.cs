@@ -132,7 +132,8 @@ namespace DeviceCtrl
 
                 // A new reader thread starts on every successful Open; the previous one has ended
                 // in the Close above.
-                (m_ReadThread = new Thread(new ThreadStart(USB_DataReceived))).Start();
+                m_ReadThread = new Thread(new ThreadStart(USB_DataReceived));
+                m_ReadThread.Start();
 
                 return bOpen;
             }
